@@ -1,0 +1,26 @@
+namespace Com.Brimedor.Domains.Enums
+{
+    public enum NotificationType
+    {
+        NONE = 0,
+        PROJECT_SUBMISSION = 1,
+        PROJECT_VALIDATED = 2,
+        PROJECT_REJECTED = 3,
+        SUPPORT_FUNDING = 4,
+        ARTICLE_CONTRIBUTOR_REQUEST = 5,
+        ARTICLE_CONTRIBUTOR_ACCEPTED = 6,
+        ARTICLE_CONTRIBUTOR_REFUSED = 7,        
+        USER_SIGN_UP = 8,
+        SIGNALEMENT_REQUEST = 9,
+        SIGNALEMENT_APPROVED = 10,
+        SIGNALEMENT_REJECTED = 11,
+        ARTICLE_ANNOTATION = 12,
+        NEW_ARTICLE_COMMENT = 13,
+        NEW_PUBLISH_ARTICLE = 14,
+        ARTICLE_FINISHED = 15,
+        ANNOTATION_APPROVED = 16,
+        ANNOTATION_REJECTED = 17,
+        USER_RESET_PASSWORD = 18,
+        VOTING_REMINDER = 19,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Com.Brimedor.Domains.Enums
+{
+    public enum ReportingStatus
+    {
+        PENDING = 1,
+        APPROVED = 2,
+        REJECTED = 3
+    }
+}

@@ -1,0 +1,8 @@
+namespace Com.Brimedor.Domains.Enums
+{
+    public enum SourceType
+    {
+        URL = 1,
+        FILE = 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace Com.Brimedor.Services.Interfaces
+{
+    public interface IMailFactoryService
+    {
+        public Task BulkSendMails();
+    }
+
+   
+}

@@ -1,0 +1,7 @@
+namespace Com.Brimedor.Services.Interfaces
+{
+    public interface ISocketHub
+    {
+        Task OnError(string error);      
+    }
+}

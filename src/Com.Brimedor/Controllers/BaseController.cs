@@ -1,0 +1,43 @@
+using Com.Brimedor.Domains.Enums;
+using Com.Brimedor.Models;
+using Microsoft.AspNetCore.Mvc;
+
+namespace Com.Brimedor.Controllers;
+
+[ApiController]
+public class BaseController : ControllerBase
+{
+    protected string UserId
+    {
+        get
+        {
+            return User.Claims.Where(c => c.Type.Equals("address")).Select(c => c.Value).SingleOrDefault();
+        }
+    }
+    
+    protected string UserRole
+    {
+        get
+        {
+            return User.Claims
+                .Where(c => c.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role")
+                .Select(c => c.Value)
+                .SingleOrDefault();
+        }
+    }
+    
+    protected UserIdentity UserIdentity
+    {
+        get
+        {
+            return new UserIdentity()
+            {
+                UserId = UserId,
+                Role = long.TryParse(User.Claims
+                    .Where(c => c.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role")
+                    .Select(c => c.Value)
+                    .SingleOrDefault(), out var roleId) ? (Role)(int)roleId : null
+            };
+        }
+    }
+}
