@@ -46,6 +46,7 @@ namespace Com.Brimedor.Domains.Entities
 
         public string? CreatedBy { get; set; }
 
+        [ForeignKey(nameof(CreatedBy))]
         public virtual User? Creator { get; set; }
 
 

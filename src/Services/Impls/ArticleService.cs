@@ -20,6 +20,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Options;
 using Stripe;
+using File = System.IO.File;
 
 namespace Com.Brimedor.Services.Impls;
 

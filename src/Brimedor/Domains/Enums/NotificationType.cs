@@ -22,5 +22,6 @@ namespace Com.Brimedor.Domains.Enums
         ANNOTATION_REJECTED = 17,
         USER_RESET_PASSWORD = 18,
         VOTING_REMINDER = 19,
+        NEW_APPROVED_ARTICLE = 20,
     }
 }

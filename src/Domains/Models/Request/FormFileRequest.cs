@@ -1,0 +1,6 @@
+namespace Com.Brimedor.Domains.Models.Request;
+
+public class FormFileRequest
+{
+    public List<IFormFile> MorceauxFiles { get; set; } = [];
+}

@@ -1,0 +1,6 @@
+namespace Com.Brimedor.Domains.Models.Request;
+
+public class ResourceRequest
+{
+    public string Label { get; set; }
+}

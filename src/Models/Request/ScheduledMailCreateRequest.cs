@@ -1,0 +1,18 @@
+namespace Com.Brimedor.Models.Request;
+
+public class ScheduledMailCreateRequest
+{
+    public string Subject { get; set; }
+
+    public string Content { get; set; }
+
+    public string NameSender { get; set; }
+
+    public string EmailSender { get; set; }
+
+    public string EmailReceivers { get; set; }
+
+    public string Attachment { get; set; }
+
+    public int Delay { get; set; }
+}

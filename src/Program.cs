@@ -1,0 +1,52 @@
+using System.Text;
+using Com.Brimedor.Entities;
+using Com.Brimedor.Infrastructure;
+using Com.Brimedor.Repositories;
+using Com.Brimedor.Services.Impls;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.FileProviders;
+using Microsoft.IdentityModel.Tokens;
+
+var builder = WebApplication.CreateBuilder(args);
+
+var appSettingsSection = builder.Configuration.GetSection("AppSettings");
+builder.Services.Configure<AppSettings>(appSettingsSection);
+var appSettings = appSettingsSection.Get<AppSettings>();
+
+builder.Services.AddDbContext<BrimedorContext>(options => options.UseNpgsql(appSettings.ConnectionString));
+builder.Services.AddScoped<UnitOfWork>();
+builder.Services.RegisterServices();
+builder.Services.AddControllers();
+builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
+    .AddJwtBearer(options =>
+    {
+        options.TokenValidationParameters = new TokenValidationParameters
+        {
+            ValidateIssuerSigningKey = true,
+            IssuerSigningKey = new SymmetricSecurityKey(Encoding.ASCII.GetBytes(appSettings.Secret32Key)),
+            ValidateIssuer = false,
+            ValidateAudience = false
+        };
+    });
+
+var app = builder.Build();
+
+using (var scope = app.Services.CreateScope())
+{
+    scope.ServiceProvider.GetRequiredService<BrimedorContext>().Database.Migrate();
+}
+
+Directory.CreateDirectory(appSettings.StreamFolder);
+app.UseStaticFiles();
+app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.GetFullPath(appSettings.StreamFolder)) });
+app.UseAuthentication();
+app.UseMiddleware<AccountControlMiddleware>();
+app.MapControllers();
+app.MapHub<SocketHub>("/socket");
+
+app.Run();
+
+public partial class Program
+{
+}

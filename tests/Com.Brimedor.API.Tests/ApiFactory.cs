@@ -1,0 +1,38 @@
+using Com.Brimedor.Entities;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Com.Brimedor.API.Tests;
+
+// The real program on a test database of the local PostgreSQL, emptied at each run (the start migrates it again).
+public class ApiFactory : WebApplicationFactory<Program>
+{
+    public const string ConnectionString = "Host=localhost;Port=5432;Database=brimedor_test;Username=brimedor;Password=brimedor";
+
+    public ApiFactory()
+    {
+        using var context = new BrimedorContext(new DbContextOptionsBuilder<BrimedorContext>().UseNpgsql(ConnectionString).Options);
+        context.Database.EnsureDeleted();
+    }
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.UseSetting("AppSettings:ConnectionString", ConnectionString);
+    }
+
+    public T Db<T>(Func<BrimedorContext, T> action)
+    {
+        using var scope = Services.CreateScope();
+        var context = scope.ServiceProvider.GetRequiredService<BrimedorContext>();
+        var result = action(context);
+        context.SaveChanges();
+        return result;
+    }
+}
+
+[CollectionDefinition("api")]
+public class ApiCollection : ICollectionFixture<ApiFactory>
+{
+}
