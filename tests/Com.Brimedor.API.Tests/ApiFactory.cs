@@ -13,6 +13,15 @@ public class ApiFactory : WebApplicationFactory<Program>
 
     public ApiFactory()
     {
+        // the program reads Templates/, Resources/ and writes its files relative to src/, where it starts from
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "src", "Com.Brimedor.API.csproj")))
+        {
+            dir = dir.Parent;
+        }
+        Directory.SetCurrentDirectory(Path.Combine(dir.FullName, "src"));
+        Environment.SetEnvironmentVariable("ASPNETCORE_TEST_CONTENTROOT_COM_BRIMEDOR_API", Directory.GetCurrentDirectory());
+
         using var context = new BrimedorContext(new DbContextOptionsBuilder<BrimedorContext>().UseNpgsql(ConnectionString).Options);
         context.Database.EnsureDeleted();
     }
