@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.FileProviders;
 using Microsoft.IdentityModel.Tokens;
+using Stripe;
 
 var builder = WebApplication.CreateBuilder(args);
 
@@ -29,6 +30,9 @@ builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
             ValidateAudience = false
         };
     });
+
+StripeConfiguration.ApiKey = appSettings.PaymentSettings.StripeApiKey;
+StripeConfiguration.StripeClient = new StripeClient(appSettings.PaymentSettings.StripeApiKey, apiBase: appSettings.PaymentSettings.StripeApiBase);
 
 var app = builder.Build();
 

@@ -537,7 +537,7 @@ namespace Com.Brimedor.Services.Impls
 
                 var content = new StringContent(jsonInput, Encoding.UTF8, "application/json");
 
-                var response = await httpClient.PostAsync("https://mpc-auth-test.arthera.net/v1/login_otp", content);
+                var response = await httpClient.PostAsync(_appSettings.MpcAuthHost + "/v1/login_otp", content);
 
                 if (!response.IsSuccessStatusCode)
                 {
@@ -626,7 +626,7 @@ namespace Com.Brimedor.Services.Impls
 
                 var content = new StringContent(jsonInput, Encoding.UTF8, "application/json");
 
-                var response = await httpClient.PostAsync("https://mpc-auth-test.arthera.net/v1/get_otp", content);
+                var response = await httpClient.PostAsync(_appSettings.MpcAuthHost + "/v1/get_otp", content);
 
                 if (!response.IsSuccessStatusCode)
                 {

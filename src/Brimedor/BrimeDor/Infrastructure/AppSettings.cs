@@ -13,6 +13,7 @@ namespace Com.Brimedor.Infrastructure
         public int ResetPasswordDurationToken { get; set; }
         public PaymentSettings PaymentSettings { get; set; }
         public ArtheraSMPSettings ArtheraSMPSettings { get; set; }
+        public string MpcAuthHost { get; set; }
     }
 
     public class ArtheraSMPSettings
@@ -43,5 +44,6 @@ namespace Com.Brimedor.Infrastructure
     {
         public float Tax { get; set; }
         public string StripeApiKey {get; set;}
+        public string StripeApiBase { get; set; }
     }
 }
