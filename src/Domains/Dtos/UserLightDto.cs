@@ -1,6 +1,6 @@
 namespace Com.Brimedor.Domains.Dtos;
 
-public record UserLightDto : DateActionDto
+public record UserLightDto
 {
     public string UserId { get; init; }
 
@@ -17,4 +17,6 @@ public record UserLightDto : DateActionDto
     public string Role { get; init; }
 
     public bool VoteEnabled { get; init; }
+
+    public DateTime? DeletedAt { get; init; }
 }

@@ -194,7 +194,7 @@ namespace Com.Brimedor.Services.Impls
                                                .Replace("{article.url}", "{front}/article/" + $"{article.Id}");
                     subject = currentTranslateContent["notif_project_invalid_title"];
                 }
-                else if (notificationType.Equals(NotificationType.NEW_PUBLISH_ARTICLE))
+                else if (notificationType.Equals(NotificationType.NEW_PUBLISH_ARTICLE) || notificationType.Equals(NotificationType.NEW_APPROVED_ARTICLE))
                 {
                     notifContent = currentTranslateContent["notif_project_publish_content"];
                     notifContent = notifContent.Replace("{article.title}", article!.Title ?? "")
