@@ -1256,7 +1256,7 @@ public class ArticleService : IArticleService
             throw new Exception("SIGNAL_NOT_FOUND");
         }
 
-        if (signal.Comment.Article.OwnerId != user.UserId)
+        if ((signal.Comment?.Article ?? signal.AnnotationItem.Annotation.Article).OwnerId != user.UserId)
         {
             if (user.Role < Role.SCIENTIFICCOMMITTEE)
             {

@@ -28,6 +28,7 @@ namespace Com.Brimedor.Repositories
 			}
 			if (signalement.AnnotationItem != null) {
 				_context.Entry(signalement.AnnotationItem).Reference(c => c.Annotation).Load();
+				_context.Entry(signalement.AnnotationItem.Annotation).Reference(a => a.Article).Load();
 			}
 		}
 
@@ -36,6 +37,9 @@ namespace Com.Brimedor.Repositories
 				.AsNoTracking()
 				.Include(s => s.Comment)
 					.ThenInclude(c => c.Article)
+				.Include(s => s.AnnotationItem)
+					.ThenInclude(a => a.Annotation)
+					.ThenInclude(a => a.Article)
 				.Where(s => s.Id == id)
 				.FirstOrDefaultAsync();
     }
