@@ -4,6 +4,7 @@ using Com.Brimedor.Infrastructure;
 using Com.Brimedor.Repositories;
 using Com.Brimedor.Services.Impls;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.FileProviders;
 using Microsoft.IdentityModel.Tokens;
@@ -43,7 +44,9 @@ using (var scope = app.Services.CreateScope())
 
 Directory.CreateDirectory(appSettings.StreamFolder);
 app.UseStaticFiles();
-app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.GetFullPath(appSettings.StreamFolder)) });
+var streamContentTypes = new FileExtensionContentTypeProvider();
+streamContentTypes.Mappings[".m3u8"] = "application/vnd.apple.mpegurl";
+app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.GetFullPath(appSettings.StreamFolder)), ContentTypeProvider = streamContentTypes });
 app.UseAuthentication();
 app.UseMiddleware<AccountControlMiddleware>();
 app.MapControllers();
