@@ -29,6 +29,9 @@ public class ApiFactory : WebApplicationFactory<Program>
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
         builder.UseSetting("AppSettings:ConnectionString", ConnectionString);
+        // the schedules run only in the tests that set them (ScheduleTests)
+        builder.UseSetting("AppSettings:ScheduleSettings:Mailing", "0 0 0 1 1 *");
+        builder.UseSetting("AppSettings:ScheduleSettings:Job", "0 0 0 1 1 *");
     }
 
     public T Db<T>(Func<BrimedorContext, T> action)

@@ -85,6 +85,7 @@ namespace Com.Brimedor.Services.Impls
                 {
                     var _articleService = scope.ServiceProvider.GetRequiredService<IArticleService>();
                     await _articleService.CreateVotingReminderNotification();
+                    await _articleService.UpdateProjectStatusAfter7Days();
                 }
                 catch (Exception ex)
                 {
