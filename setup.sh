@@ -38,7 +38,7 @@ start() { # port, command...
     exit 1
 }
 smtp=/tmp/brimedor-smtp
-if [ ! -f $smtp/localhost.crt ]; then
+if [ ! -f $smtp/localhost.crt ] || [ ! -f /usr/local/share/ca-certificates/brimedor-smtp-localhost.crt ]; then
     mkdir -p $smtp
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost -addext subjectAltName=DNS:localhost \
         -keyout $smtp/localhost.key -out $smtp/localhost.crt 2>/dev/null
