@@ -32,6 +32,7 @@ builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
         };
     });
 
+// the key first: CheckPaymentAsync sets it again, and a changed key would drop the client pointed at StripeApiBase
 StripeConfiguration.ApiKey = appSettings.PaymentSettings.StripeApiKey;
 StripeConfiguration.StripeClient = new StripeClient(appSettings.PaymentSettings.StripeApiKey, apiBase: appSettings.PaymentSettings.StripeApiBase);
 
