@@ -13,7 +13,11 @@ public class AnnotationsTests(ApiFactory factory)
         var owner = await factory.UserClient($"0x{name}-owner");
         var author = await factory.UserClient($"0x{name}-author");
         var article = await ArticlesTests.Create(owner, name);
-        (await author.PostAsJsonAsync($"/Articles/{article.Id}/annotation", new { AnnotationId = name + "-hl", AnnotationText = "le passage " + name, Content = "Première" })).EnsureSuccessStatusCode();
+        (await author.PostAsJsonAsync($"/Articles/{article.Id}/annotation", new
+        {
+            AnnotationId = name + "-hl", AnnotationText = "le passage " + name, Content = "Première",
+            Sources = new object[] { new { Name = "site", SourceUrl = "https://example.org/site" }, new { Name = "note.pdf", ContentBase64 = "data:application/pdf;base64,JVBERi0xLjQK" } }
+        })).EnsureSuccessStatusCode();
         return (article, owner, author, factory.Db(db => db.Annotations.Single(a => a.ArticleId == article.Id).Id));
     }
 
@@ -34,6 +38,7 @@ public class AnnotationsTests(ApiFactory factory)
         var neither = await anonymous.GetAsync($"/Articles/{article.Id}/annotation");
 
         Assert.Equal(("0xannot1-author", 2, "ref"), (byId.Creator.UserId, byId.AnnotationItems.Count, byId.AnnotationItems[1].Sources.Single().Name));
+        Assert.Equal(["note.pdf", "site"], byId.AnnotationItems[0].Sources.Select(d => d.Name).Order());
         Assert.Equal((id, id), (bySlug.Id, byText.Id));
         Assert.Equal("SLUG_OR_TEXT_REQUIRED", await neither.Content.ReadAsStringAsync());
         Assert.Equal(2, factory.Db(db => db.Notifications.Count(n => n.ReceiverId == "0xannot1-owner" && n.Subject == "Nouvelle annotation")));

@@ -49,5 +49,12 @@ public class ContributionsTests(ApiFactory factory)
         Assert.Equal("INVALID_STATUS", await (await owner.PutAsJsonAsync($"/contribution/{id}/update-status", new { Status = "PUBLISHED" })).Content.ReadAsStringAsync());
         (await committee.PutAsJsonAsync($"/contribution/{id}/update-status", new { Status = "REJECTED" })).EnsureSuccessStatusCode();
         Assert.Equal(Com.Brimedor.Domains.Enums.Status.REJECTED, factory.Db(db => db.Contributors.Single(c => c.Id == id).Status));
+
+        // the committee sees every contributor of the article, anyone else only the approved ones
+        await (await factory.UserClient("0xcontrib-approved")).PostAsJsonAsync($"/Articles/{article.Id}/contribute", new { Fullname = "Y", Email = "y@example.org" });
+        (await owner.PutAsJsonAsync($"/contribution/{factory.Db(db => db.Contributors.Single(c => c.ArticleId == article.Id && c.Id != id).Id)}/update-status", new { Status = "APPROVED" })).EnsureSuccessStatusCode();
+        Assert.Equal(["0xcontrib-approved"], (await factory.CreateClient().GetFromJsonAsync<ArticleDto>($"/Articles/{article.Id}")).Contributors.Select(c => c.UserId));
+        Assert.Equal(["0xcontrib-approved"], (await owner.GetFromJsonAsync<ArticleDto>($"/Articles/{article.Id}")).Contributors.Select(c => c.UserId));
+        Assert.Equal(["0xcontrib-approved", "0xcontrib-stranger"], (await committee.GetFromJsonAsync<ArticleDto>($"/Articles/{article.Id}")).Contributors.Select(c => c.UserId).Order());
     }
 }

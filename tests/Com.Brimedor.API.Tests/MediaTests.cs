@@ -63,13 +63,15 @@ public class MediaTests(ApiFactory factory)
     }
 
     [Fact]
-    public async Task Several_parts_of_one_video_are_joined_before_streaming()
+    public async Task Several_parts_of_one_video_or_audio_are_joined_before_streaming()
     {
         var article = await ArticlesTests.Create(await factory.UserClient("0xmedia2"), "Montage");
 
         (await Upload(article.Id, "VIDEO", (await Clip("mp4"), "video/mp4", "a.mp4"), (await Clip("mp4", 880), "video/mp4", "b.mp4"))).EnsureSuccessStatusCode();
+        (await Upload(article.Id, "AUDIO", (await Clip("mp3"), "audio/mpeg", "a.mp3"), (await Clip("mp3", 880), "audio/mpeg", "b.mp3"))).EnsureSuccessStatusCode();
 
         Assert.Equal(2, await Streamed(PlaylistOf(article.Id, $"index_{article.Id}_video")), 1);
+        Assert.Equal(2, await Streamed(PlaylistOf(article.Id, $"index_{article.Id}_audio")), 1);
     }
 
     [Fact]

@@ -436,7 +436,7 @@ public class ArticleService : IArticleService
     {
         var article = await _uow.ArticleRepository.GetById(id);
 
-        return article.ToArticleDto(user.Role >= Role.SCIENTIFICCOMMITTEE);
+        return article.ToArticleDto(!(user.Role >= Role.SCIENTIFICCOMMITTEE));
     }
 
     public async Task<PaginationResult<ArticleLightDto>> GetAll(UserIdentity user, ListArticleRequest request)

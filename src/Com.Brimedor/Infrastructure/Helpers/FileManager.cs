@@ -204,7 +204,10 @@ namespace Com.Brimedor.Infrastructure.Helpers
                 }
 
                 // Préparez la commande FFmpeg pour concaténer les segments
-                conversion.AddParameter($"-filter_complex \"concat=n={segments.Count()}:v=1:a=1 [v] [a]\" -map \"[v]\" -map \"[a]\"");
+                if (IsAudio(outputPath))
+                    conversion.AddParameter($"-filter_complex \"concat=n={segments.Count()}:v=0:a=1 [a]\" -map \"[a]\"");
+                else
+                    conversion.AddParameter($"-filter_complex \"concat=n={segments.Count()}:v=1:a=1 [v] [a]\" -map \"[v]\" -map \"[a]\"");
                 await conversion.Start();
             }
             catch

@@ -43,6 +43,26 @@ public class AnnotationService : IAnnotationService
         var ok = false;
         var annot = await _uow.AnnotationRepository.FindByConditionAsync(a => a.ArticleId.Equals(articleId) && a.AnnotationId.Equals(request.AnnotationId));
 
+        var annotItem = new AnnotationItem
+        {
+            Content = request.Content,
+            Status = Status.PENDING,
+            UserId = user.UserId
+        };
+        foreach (var s in request.Sources)
+        {
+            string filepath = null;
+            var fileBase64 = FileManager.Serialize(s.ContentBase64);
+            if (fileBase64 != null)
+            {
+                var fileName = $"{Guid.NewGuid()}.{fileBase64.Extension}";
+                await FileManager.Upload(fileBase64.Base64, Constants.DOCUMENT_FOLDER, fileName);
+                filepath = Constants.DOCUMENT_FOLDER + "/" + fileName;
+            }
+            annotItem.AnnotationItemDocuments.Add(new Document
+            { Name = s.Name, SourceUrl = s.SourceUrl, Path = filepath, Type = DocumentType.ANNOTATIONSOURCE });
+        }
+
         if (annot == null)
         {
             annot = await _uow.AnnotationRepository.InsertAsync(new Annotation
@@ -51,41 +71,14 @@ public class AnnotationService : IAnnotationService
                 AnnotationText = request.AnnotationText,
                 ArticleId = articleId,
                 CreatedBy = user.UserId,
-                AnnotationItems = new List<AnnotationItem>
-                {
-                    new()
-                    {
-                        Content = request.Content,
-                        Status = Status.PENDING,
-                        UserId = user.UserId
-                    }
-                }
+                AnnotationItems = new List<AnnotationItem> { annotItem }
             });
             _uow.Complete();
             ok = annot.Id > 0;
         }
         else
         {
-            var annotItem = new AnnotationItem
-            {
-                Content = request.Content,
-                Status = Status.PENDING,
-                UserId = user.UserId,
-                AnnotationId = annot.Id
-            };
-            foreach (var s in request.Sources)
-            {
-                string filepath = null;
-                var fileBase64 = FileManager.Serialize(s.ContentBase64);
-                if (fileBase64 != null)
-                {
-                    var fileName = $"{Guid.NewGuid()}.{fileBase64.Extension}";
-                    await FileManager.Upload(fileBase64.Base64, Constants.DOCUMENT_FOLDER, fileName);
-                    filepath = Constants.DOCUMENT_FOLDER + "/" + fileName;
-                }
-                annotItem.AnnotationItemDocuments.Add(new Document
-                { Name = s.Name, SourceUrl = s.SourceUrl, Path = filepath, Type = DocumentType.ANNOTATIONSOURCE });
-            }
+            annotItem.AnnotationId = annot.Id;
             annotItem = await _uow.AnnotationItemRepository.InsertAsync(annotItem);
             _uow.Complete();
             ok = annotItem.Id > 0;
