@@ -30,6 +30,15 @@ builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
             ValidateIssuer = false,
             ValidateAudience = false
         };
+        // the hub's WebSockets and server-sent events carry the token in the query
+        options.Events = new JwtBearerEvents
+        {
+            OnMessageReceived = context =>
+            {
+                if (context.Request.Path.StartsWithSegments("/socket")) context.Token = context.Request.Query["access_token"];
+                return Task.CompletedTask;
+            }
+        };
     });
 
 // the key first: CheckPaymentAsync sets it again, and a changed key would drop the client pointed at StripeApiBase

@@ -1,6 +1,7 @@
 // Replacement for Xabe.FFmpeg (not served here): the members that FileManager calls, running Debian's `ffmpeg`
-// program (on PATH) with the parameters given, the output file last.
+// program (on PATH) with the parameters given, the output file last as one argument.
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 
 namespace Xabe.FFmpeg
 {
@@ -31,7 +32,10 @@ namespace Xabe.FFmpeg
         private readonly List<string> _parameters = new List<string>();
         private string _output;
 
-        public string Arguments => $"-y {string.Join(" ", _parameters)} \"{_output}\"";
+        // the output as one argument: quoted, its quotes and the backslashes before them or at its end escaped
+        private string QuotedOutput => "\"" + Regex.Replace(Regex.Replace(_output, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
+
+        public string Arguments => $"-y {string.Join(" ", _parameters)} {QuotedOutput}";
 
         public IConversion AddParameter(string parameter)
         {

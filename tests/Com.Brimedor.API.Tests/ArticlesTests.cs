@@ -74,6 +74,8 @@ public class ArticlesTests(ApiFactory factory)
         Assert.Equal(("Titre 3", null, "source"), (direct.Title, direct.TitleDraft, direct.Sources.Single().Name));
         Assert.Empty(direct.SourcesDraft);
         Assert.Contains("Titre 3", factory.Db(db => db.Notifications.Single(n => n.ReceiverId == "0xart-reader").Content));
+        (await owner.PutAsJsonAsync($"/Articles/{article.Id}", new { Status = "APPROVED", Title = "Titre 4", Description = "D4" })).EnsureSuccessStatusCode();
+        Assert.Equal("source", (await owner.GetFromJsonAsync<ArticleDto>($"/Articles/{article.Id}")).Sources.Single().Name);
         var stranger = await factory.UserClient("0xart-stranger");
         Assert.Equal(HttpStatusCode.Unauthorized, (await stranger.PutAsJsonAsync($"/Articles/{article.Id}", new { Status = "DRAFT", Title = "x" })).StatusCode);
     }
@@ -118,6 +120,8 @@ public class ArticlesTests(ApiFactory factory)
         var published = await owner.GetFromJsonAsync<ArticleDto>($"/Articles/{article.Id}");
         Assert.Equal(("PUBLISHED", "Statut 2", "s"), (published.Status, published.Title, published.Sources.Single().Name));
         Assert.Equal(2, factory.Db(db => db.Notifications.Count(n => n.ReceiverId == "0xstatus-follower" && n.ArticleId == article.Id)));
+        (await owner.PutAsJsonAsync($"/Articles/{article.Id}/update-status", new { Status = "FINISHED" })).EnsureSuccessStatusCode();
+        Assert.Equal("s", (await owner.GetFromJsonAsync<ArticleDto>($"/Articles/{article.Id}")).Sources.Single().Name);
     }
 
     [Fact]

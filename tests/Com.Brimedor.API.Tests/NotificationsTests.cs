@@ -22,6 +22,8 @@ public class NotificationsTests(ApiFactory factory)
         Assert.All(all, n => Assert.Equal(("0xnotif-owner", "0xnotif-commenter"), (n.Receiver.UserId, n.Sender.UserId)));
         Assert.Empty((await commenter.GetFromJsonAsync<List<NotificationDto>>("/Notifications?Pagination=false")).Where(n => n.ArticleId == article.Id));
 
+        Assert.Equal("NOTIFICATION_NOT_FOUND", await (await commenter.PostAsync($"/Notifications/{all[0].Id}/toggle-read", null)).Content.ReadAsStringAsync());
+        Assert.Null(factory.Db(db => db.Notifications.Single(n => n.Id == all[0].Id).ReadAt));
         (await owner.PostAsync($"/Notifications/{all[0].Id}/toggle-read", null)).EnsureSuccessStatusCode();
         Assert.NotNull(factory.Db(db => db.Notifications.Single(n => n.Id == all[0].Id).ReadAt));
         (await owner.PostAsync($"/Notifications/{all[0].Id}/toggle-read", null)).EnsureSuccessStatusCode();

@@ -42,7 +42,7 @@ public class UsersTests(ApiFactory factory)
 
         Assert.Equal(HttpStatusCode.OK, first.StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, second.StatusCode);
-        Assert.Equal(Com.Brimedor.Infrastructure.Helpers.Utils.Hash("Secret1"), factory.Db(db => db.Users.Single(u => u.UserId == user.UserId).Password));
+        (await client.PostAsJsonAsync("/Users/oauth/sign-in2", new { email = "reset@example.org", password = "Secret1" })).EnsureSuccessStatusCode();
 
         (await client.PostAsJsonAsync("/Users/oauth/reset_password", new { email = "reset@example.org" })).EnsureSuccessStatusCode();
         factory.Db(db => db.PasswordResetTokens.Where(t => !t.IsUsed).ExecuteUpdate(s => s.SetProperty(t => t.ExpirationDateTime, DateTime.UtcNow.AddMinutes(-1))));
@@ -75,10 +75,12 @@ public class UsersTests(ApiFactory factory)
         Assert.Equal($"{{\"count\":{usersBefore}}}", await client.GetStringAsync("/Users/count?Role=USER"));
 
         var other = await factory.UserClient("0xusers2");
+        Assert.Equal(HttpStatusCode.Unauthorized, (await other.PutAsync("/Users/0xusers1/step/5", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await other.DeleteAsync("/Users/0xusers1")).StatusCode);
         (await other.DeleteAsync("/Users/me")).EnsureSuccessStatusCode();
         var deleted = factory.Db(db => db.Users.Single(u => u.UserId == "0xusers2"));
         Assert.Equal((null, true), (deleted.Email, deleted.DeletedAt.HasValue));
-        (await client.DeleteAsync("/Users/0xusers1")).EnsureSuccessStatusCode();
+        (await factory.Client((await factory.SignIn(Api.AdminAddress)).AccessToken).DeleteAsync("/Users/0xusers1")).EnsureSuccessStatusCode();
         Assert.DoesNotContain(await client.GetFromJsonAsync<List<UserDto>>("/Users?Pagination=false"), u => u.UserId == "0xusers1");
     }
 

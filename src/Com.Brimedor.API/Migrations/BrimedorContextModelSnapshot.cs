@@ -58,6 +58,8 @@ namespace Com.Brimedor.Migrations
 
                     b.HasIndex("AnnotationText");
 
+                    NpgsqlIndexBuilderExtensions.HasMethod(b.HasIndex("AnnotationText"), "hash");
+
                     b.HasIndex("ArticleId");
 
                     b.HasIndex("CreatedBy");

@@ -179,7 +179,7 @@ namespace Com.Brimedor.Controllers
             }
         }
 
-        [Authorize]
+        [Authorize(Domains.Enums.Role.SUPERADMIN)]
         [ProducesResponseType(typeof(bool), StatusCodes.Status200OK)]
         [HttpDelete("{id}")]
         public async Task<IActionResult> DeleteUser(string id)
@@ -270,12 +270,17 @@ namespace Com.Brimedor.Controllers
             }
         }
         
+        [Authorize]
         [ProducesResponseType(typeof(bool), StatusCodes.Status200OK)]
         [HttpPut("{id}/step/{step}")]
         public async Task<IActionResult> UpdateUser(string id, int step)
         {
             try
             {
+                // a user moves only its own step
+                if (id != UserId)
+                    return Unauthorized("UNAUTHORIZED");
+
                 var updated = await _userService.UpdateUserStep(id, step);
                 return Ok(new
                 {

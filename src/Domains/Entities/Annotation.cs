@@ -68,7 +68,8 @@ namespace Com.Brimedor.Domains.Entities
             modelBuilder.Entity<Annotation>()
                 .HasIndex(m => m.AnnotationId);
             modelBuilder.Entity<Annotation>()
-                .HasIndex(m => m.AnnotationText);
+                .HasIndex(m => m.AnnotationText)
+                .HasMethod("hash");
             modelBuilder.Entity<Annotation>()
                 .HasIndex(m => new { m.AnnotationId, m.ArticleId })
                 .IsUnique(true);

@@ -225,7 +225,7 @@ public class ArticleService : IArticleService
                 {
                     string foldername = _appSettings.StreamFolder;
                     var firstPart = file.MorceauxFiles.FirstOrDefault();
-                    var filename = Guid.NewGuid() + "." + Path.GetExtension(firstPart.FileName);
+                    var filename = Guid.NewGuid() + Path.GetExtension(firstPart.FileName);
                     //Single
                     if (file.MorceauxFiles.Count() == 1)
                     {
@@ -279,14 +279,14 @@ public class ArticleService : IArticleService
     {
         try
         {
-            var type = request.Formats.ToLower();
+            var type = ((Format)Enum.Parse(typeof(Format), request.Formats, true)).ToString().ToLower();
             var isValidFile = Utils.IsValidFileType(request.File, type);
             if (!isValidFile) throw new Exception("FORMAT_NOT_SUPPORDTED");
             
             var webRootPath = _env.WebRootPath;
             var tempArticleFolder = $"{webRootPath}/TempPartFile_article_{id}_{type}";
 
-            await FileManager.Upload(request.File, tempArticleFolder, request.File.FileName);
+            await FileManager.Upload(request.File, tempArticleFolder, Path.GetFileName(request.File.FileName));
   
             return true;
         }
@@ -301,10 +301,10 @@ public class ArticleService : IArticleService
         try
         {
 
-            var type = request.Formats.ToLower();
+            var type = ((Format)Enum.Parse(typeof(Format), request.Formats, true)).ToString().ToLower();
             var webRootPath = _env.WebRootPath;
 
-            var output = Guid.NewGuid().ToString() + "." + request.Extension;
+            var output = Guid.NewGuid().ToString() + "." + Path.GetFileName(request.Extension);
             string tempArticleFolder = $"{webRootPath}/TempPartFile_article_{id}_{type}";
             string tempOutputFolder = $"{webRootPath}/Temp_article_{id}_{type}";
 
@@ -517,9 +517,9 @@ public class ArticleService : IArticleService
 
                 var documentsDraft = article.ArticleDocuments.Where(a => a.Type.Equals(DocumentType.ARTICLESOURCEDRAFT)).ToList();
                 var currentDocuments = article.ArticleDocuments.Where(a => a.Type.Equals(DocumentType.ARTICLESOURCE)).ToList();
-                _uow.DocumentRepository.DeleteRange(currentDocuments);
                 if (documentsDraft.Any())
                 {
+                    _uow.DocumentRepository.DeleteRange(currentDocuments);
                     foreach (var doc in documentsDraft)
                     {
                         doc.Type = DocumentType.ARTICLESOURCE;
@@ -833,9 +833,9 @@ public class ArticleService : IArticleService
             article.CoverImage = article.CoverImageDraft ?? article.CoverImage;
             var documentsDraft = article.ArticleDocuments.Where(a => a.Type.Equals(DocumentType.ARTICLESOURCEDRAFT)).ToList();
             var currentDocuments = article.ArticleDocuments.Where(a => a.Type.Equals(DocumentType.ARTICLESOURCE)).ToList();
-            _uow.DocumentRepository.DeleteRange(currentDocuments);
             if (documentsDraft.Any())
             {
+                _uow.DocumentRepository.DeleteRange(currentDocuments);
                 foreach (var doc in documentsDraft)
                 {
                     doc.Type = DocumentType.ARTICLESOURCE;
@@ -1164,7 +1164,7 @@ public class ArticleService : IArticleService
                 await _hubContext.Clients.Group(Role.SCIENTIFICCOMMITTEE.ToString())
                     .SendAsync(Constants.OnVoting, new { id = article.Id });
 
-                var suser = _socketService.Sockets.FirstOrDefault(s => s.Value.Equals(article.OwnerId));
+                var suser = _socketService.Sockets.FirstOrDefault(s => s.Value == article.OwnerId);
                 if (suser.Key != null)
                 {
                     await _hubContext.Clients.Client(suser.Key)

@@ -73,8 +73,8 @@ namespace Com.Brimedor.Services.Impls
                 if (
                     user == null 
                     || (
-                        !user.Role.Equals(Role.SUPERADMIN) 
-                        && !user.UserId.Equals(address)
+                        !usr.Role.Equals(Role.SUPERADMIN) 
+                        && !usr.UserId.Equals(address)
                     )
                     )
                 {
@@ -265,6 +265,11 @@ namespace Com.Brimedor.Services.Impls
             {
                 var user = await _uow.UserRepository.FindByConditionAsync(u => u.UserId.Equals(userId));
 
+                if (user == null)
+                {
+                    throw new Exception("USER_NOT_FOUND");
+                }
+
                 user.DeletedAt = DateTime.UtcNow;
 
                 var res = _uow.UserRepository.Update(user);
@@ -324,7 +329,7 @@ namespace Com.Brimedor.Services.Impls
 
                 if (request.Password != null)
                 {
-                    entity.Password = Utils.Hash(request.Password);
+                    entity.Password = Utils.HashPassword(request.Password);
                 }
 
                 // update avatar user
@@ -365,9 +370,8 @@ namespace Com.Brimedor.Services.Impls
             try
             {
                 var user = await _uow.UserRepository.FindByConditionAsync(u => u.Email == request.Email);
-                var hashedPassword = Utils.Hash(request.Password);
 
-                if(user == null || !user.Password.Equals(hashedPassword, StringComparison.Ordinal))
+                if(user == null || !Utils.VerifyPassword(request.Password, user.Password))
                 {
                     throw new Exception("WRONG_CREDENTIAL");
                 }
@@ -483,7 +487,7 @@ namespace Com.Brimedor.Services.Impls
                     throw new Exception("USER_NOT_FOUND");
                 }
 
-                user.Password = Utils.Hash(request.Password);
+                user.Password = Utils.HashPassword(request.Password);
                 user.UpdatedAt = DateTime.UtcNow;
                 var res = _uow.UserRepository.Update(user);
 
@@ -505,6 +509,11 @@ namespace Com.Brimedor.Services.Impls
             try
             {
                 var otp = await GetOptAsync(request);
+                if (otp == null)
+                {
+                    return false;
+                }
+
                 var contentToSend = _mailingService.CreateOtpContent(otp);
 
                 await _mailingService.InsertNewMail(new ScheduledMailCreateRequest()
@@ -529,7 +538,7 @@ namespace Com.Brimedor.Services.Impls
 
         public async Task<McpOtpCheckingResponse> CheckOpt(MpcOtpChecking request)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             try
             {
@@ -542,6 +551,7 @@ namespace Com.Brimedor.Services.Impls
                 if (!response.IsSuccessStatusCode)
                 {
                     Console.WriteLine(response);
+                    return null;
                 }
 
                 var responseString = await response.Content.ReadAsStringAsync();
@@ -608,7 +618,7 @@ namespace Com.Brimedor.Services.Impls
 
         private async Task<string> GetOptAsync(MpcOtpRequest request, bool allowExistingEmail = false)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             try
             {
@@ -637,7 +647,7 @@ namespace Com.Brimedor.Services.Impls
 
                 var objRes = JsonConvert.DeserializeObject<McpOtpResponse>(responseString);
 
-                return objRes.Otp;
+                return objRes?.Otp;
             }
             catch (Exception)
             {
@@ -714,7 +724,7 @@ namespace Com.Brimedor.Services.Impls
                     throw new Exception("USER_NOT_FOUND");
                 }
 
-                user.Password = Utils.Hash(request.Password);
+                user.Password = Utils.HashPassword(request.Password);
 
                 user.UpdatedAt = DateTime.UtcNow;
                 var res = _uow.UserRepository.Update(user);

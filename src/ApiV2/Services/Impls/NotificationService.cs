@@ -56,7 +56,7 @@ namespace Com.Brimedor.Services.Impls
         public async Task<NotificationDto> ToggleRead(UserIdentity user, long id)
         {
             var notification = await _uow.NotificationRepository.GetByIdAsync(id);
-            if(notification is null)
+            if(notification is null || notification.ReceiverId != user.UserId)
             {
                 throw new Exception("NOTIFICATION_NOT_FOUND");
             }

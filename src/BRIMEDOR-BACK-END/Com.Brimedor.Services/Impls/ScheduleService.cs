@@ -60,13 +60,13 @@ namespace Com.Brimedor.Services.Impls
 
                 if (now > _nextRunForMailing)
                 {
-                    ProcessMailingAsync();
+                    await ProcessMailingAsync();
                     _nextRunForMailing = _scheduleForMailing.GetNextOccurrence(DateTime.UtcNow);
                 }
 
                 if (now > _nextRunForJob)
                 {
-                    ProcessJobAsync();
+                    await ProcessJobAsync();
                     _nextRunForJob = _scheduledJob.GetNextOccurrence(DateTime.UtcNow);
                 }
 

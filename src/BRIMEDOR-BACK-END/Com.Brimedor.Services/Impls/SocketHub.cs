@@ -20,32 +20,33 @@ namespace Com.Brimedor.Services.Impls
             _uow = uow;
         }
 
-        public override Task OnConnectedAsync()
+        public override async Task OnConnectedAsync()
         {
-            var userId = Context.GetHttpContext().Request.Query["userId"];
+            // the user that the connection's token names: a userId in the query proves nothing
+            var userId = Context.User?.FindFirst("address")?.Value;
             var user = _uow.UserRepository.FindByConditionAsync(u => u.UserId.Equals(userId)).GetAwaiter().GetResult();
 
             if (user != null)
             {
-                Groups.AddToGroupAsync(Context.ConnectionId, user.Role.ToString());
+                await Groups.AddToGroupAsync(Context.ConnectionId, user.Role.ToString());
             }
 
             _userDataService.Sockets.Add(Context.ConnectionId, userId);
-            return base.OnConnectedAsync();
+            await base.OnConnectedAsync();
         }
 
-        public override Task OnDisconnectedAsync(Exception exception)
+        public override async Task OnDisconnectedAsync(Exception exception)
         {
             var socket = _userDataService.Sockets.FirstOrDefault(u => u.Key.Equals(Context.ConnectionId));
             var user = _uow.UserRepository.FindByConditionAsync(u => u.UserId.Equals(socket.Value)).GetAwaiter().GetResult();
 
             if (user != null)
             {
-                Groups.RemoveFromGroupAsync(Context.ConnectionId, user.Role.ToString());
+                await Groups.RemoveFromGroupAsync(Context.ConnectionId, user.Role.ToString());
             }
 
             _userDataService.Sockets.Remove(Context.ConnectionId);
-            return base.OnDisconnectedAsync(exception);
+            await base.OnDisconnectedAsync(exception);
         }
     }
 }

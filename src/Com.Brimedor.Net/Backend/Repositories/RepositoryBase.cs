@@ -84,6 +84,8 @@ namespace Com.Brimedor.Repositories
 		public async Task<bool> DeleteAsync(long Id)
 		{
 			var entity = await GetAsync(Id);
+			if (entity == null)
+				return false;
 			_entities.Remove(entity);
 			return true;
 		}

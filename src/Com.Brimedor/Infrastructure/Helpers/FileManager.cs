@@ -171,11 +171,13 @@ namespace Com.Brimedor.Infrastructure.Helpers
             string tempDir = uploadsFolder + "/" + Guid.NewGuid().ToString();
             Directory.CreateDirectory(tempDir);
 
-            foreach (var filePart in fileParts)
+            // chaque morceau est enregistré sous son rang dans l'ordre des noms du client, qui n'entrent ni dans un chemin ni dans la commande ffmpeg
+            var rank = 0;
+            foreach (var filePart in fileParts.OrderBy(f => f?.FileName))
             {
                 if (filePart != null && filePart.Length > 0)
                 {
-                    string partPath = Path.Combine(tempDir, filePart.FileName);
+                    string partPath = Path.Combine(tempDir, (rank++).ToString("D6"));
                     using (var stream = new FileStream(partPath, FileMode.Create))
                     {
                         await filePart.CopyToAsync(stream);

@@ -51,7 +51,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
         }
 
         /// <summary>
-        /// Sécurisation des mots de passe avec un hashage sha256
+        /// Hashage sha256 non salé, celui des mots de passe enregistrés avant HashPassword (VerifyPassword le lit encore)
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
@@ -69,6 +69,32 @@ namespace Com.Brimedor.Infrastructure.Helpers
                 return (hashedInputStringBuilder.ToString());
             }
         }
+
+        /// <summary>
+        /// Sécurisation des mots de passe: PBKDF2 (sha256) avec un sel aléatoire, enregistré "sel.hash" en base64
+        /// </summary>
+        public static string HashPassword(this string input)
+        {
+            var salt = System.Security.Cryptography.RandomNumberGenerator.GetBytes(16);
+            return Convert.ToBase64String(salt) + "." + Convert.ToBase64String(Pbkdf2(input, salt));
+        }
+
+        /// <summary>
+        /// Vérifie un mot de passe contre son hash enregistré: PBKDF2, ou le hashage sha256 des mots de passe plus anciens
+        /// </summary>
+        public static bool VerifyPassword(this string input, string hashedPassword)
+        {
+            if (hashedPassword == null)
+                return false;
+
+            var parts = hashedPassword.Split('.');
+            var expected = parts.Length == 2 ? Convert.FromBase64String(parts[1]) : System.Text.Encoding.ASCII.GetBytes(hashedPassword);
+            var actual = parts.Length == 2 ? Pbkdf2(input, Convert.FromBase64String(parts[0])) : System.Text.Encoding.ASCII.GetBytes(input.Hash());
+            return System.Security.Cryptography.CryptographicOperations.FixedTimeEquals(actual, expected);
+        }
+
+        private static byte[] Pbkdf2(string input, byte[] salt) =>
+            System.Security.Cryptography.Rfc2898DeriveBytes.Pbkdf2(input, salt, 100000, System.Security.Cryptography.HashAlgorithmName.SHA256, 32);
 
         public static string RemovePTags(this string input)
         {
@@ -132,7 +158,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
                 string format = formats[i];
                 FormFileRequest file = formFiles[i];
 
-                if (!IsValidFormatFile((Format)Enum.Parse(typeof(Format), format), file))
+                if (!Enum.TryParse(format, out Format parsedFormat) || !IsValidFormatFile(parsedFormat, file))
                 {
                     return false;
                 }
@@ -150,7 +176,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
                 case Format.VIDEO:
                     return IsValidFileType(file.MorceauxFiles, "video");
                 case Format.DOCUMENT:
-                    return IsValidFileType(file.MorceauxFiles, "document");
+                    return IsValidFileType(file.MorceauxFiles, "application");
                 case Format.PHOTOS:
                     return IsValidFileType(file.MorceauxFiles, "image");
                 default:
