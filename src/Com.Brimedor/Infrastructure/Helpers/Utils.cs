@@ -88,9 +88,10 @@ namespace Com.Brimedor.Infrastructure.Helpers
                 return false;
 
             var parts = hashedPassword.Split('.');
-            var expected = parts.Length == 2 ? Convert.FromBase64String(parts[1]) : System.Text.Encoding.ASCII.GetBytes(hashedPassword);
-            var actual = parts.Length == 2 ? Pbkdf2(input, Convert.FromBase64String(parts[0])) : System.Text.Encoding.ASCII.GetBytes(input.Hash());
-            return System.Security.Cryptography.CryptographicOperations.FixedTimeEquals(actual, expected);
+            if (parts.Length != 2)
+                return System.Security.Cryptography.CryptographicOperations.FixedTimeEquals(System.Text.Encoding.ASCII.GetBytes(input.Hash()), System.Text.Encoding.ASCII.GetBytes(hashedPassword));
+
+            return System.Security.Cryptography.CryptographicOperations.FixedTimeEquals(Pbkdf2(input, Convert.FromBase64String(parts[0])), Convert.FromBase64String(parts[1]));
         }
 
         private static byte[] Pbkdf2(string input, byte[] salt) =>
