@@ -42,6 +42,8 @@ public class AnnotationsTests(ApiFactory factory)
         Assert.Equal((id, id), (bySlug.Id, byText.Id));
         Assert.Equal("SLUG_OR_TEXT_REQUIRED", await neither.Content.ReadAsStringAsync());
         Assert.Equal(2, factory.Db(db => db.Notifications.Count(n => n.ReceiverId == "0xannot1-owner" && n.Subject == "Nouvelle annotation")));
+        var longText = string.Concat(Enumerable.Range(0, 300).Select(_ => Guid.NewGuid()));
+        (await other.PostAsJsonAsync($"/Articles/{article.Id}/annotation", new { AnnotationId = "annot1-long", AnnotationText = longText, Content = "Longue" })).EnsureSuccessStatusCode();
     }
 
     [Fact]

@@ -67,7 +67,7 @@ public class MediaTests(ApiFactory factory)
     {
         var article = await ArticlesTests.Create(await factory.UserClient("0xmedia2"), "Montage");
 
-        (await Upload(article.Id, "VIDEO", (await Clip("mp4"), "video/mp4", "a.mp4"), (await Clip("mp4", 880), "video/mp4", "b.mp4"))).EnsureSuccessStatusCode();
+        (await Upload(article.Id, "VIDEO", (await Clip("mp4"), "video/mp4", "prises/a.mp4"), (await Clip("mp4", 880), "video/mp4", "prises/b.mp4"))).EnsureSuccessStatusCode();
         (await Upload(article.Id, "AUDIO", (await Clip("mp3"), "audio/mpeg", "a.mp3"), (await Clip("mp3", 880), "audio/mpeg", "b.mp3"))).EnsureSuccessStatusCode();
 
         Assert.Equal(2, await Streamed(PlaylistOf(article.Id, $"index_{article.Id}_video")), 1);

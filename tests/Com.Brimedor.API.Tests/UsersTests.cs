@@ -75,6 +75,7 @@ public class UsersTests(ApiFactory factory)
         Assert.Equal($"{{\"count\":{usersBefore}}}", await client.GetStringAsync("/Users/count?Role=USER"));
 
         var other = await factory.UserClient("0xusers2");
+        Assert.Equal("USER_NOT_FOUND", await (await other.GetAsync("/Users/0xusers1")).Content.ReadAsStringAsync());
         Assert.Equal(HttpStatusCode.Unauthorized, (await other.PutAsync("/Users/0xusers1/step/5", null)).StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, (await other.DeleteAsync("/Users/0xusers1")).StatusCode);
         (await other.DeleteAsync("/Users/me")).EnsureSuccessStatusCode();
@@ -97,7 +98,7 @@ public class UsersTests(ApiFactory factory)
 
         var roles1 = await user.GetFromJsonAsync<UserDto>("/Users/0xroles1");
         Assert.Equal(("USER", true), (roles1.Role, roles1.VoteEnabled));
-        Assert.Equal("SCIENTIFICCOMMITTEE", (await user.GetFromJsonAsync<UserDto>("/Users/0xroles2")).Role);
+        Assert.Equal("SCIENTIFICCOMMITTEE", (await committee.GetFromJsonAsync<UserDto>("/Users/0xroles2")).Role);
     }
 
     [Fact]

@@ -107,7 +107,7 @@ namespace Com.Brimedor.Controllers
         {
             try
             {
-                var current = await _userService.GetUserById(id);
+                var current = await _userService.GetUserByAddress(UserIdentity, id);
                 return Ok(current);
             }
             catch (Exception e)

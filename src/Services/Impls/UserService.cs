@@ -641,6 +641,7 @@ namespace Com.Brimedor.Services.Impls
                 if (!response.IsSuccessStatusCode)
                 {
                     Console.WriteLine(response);
+                    return null;
                 }
 
                 var responseString = await response.Content.ReadAsStringAsync();
