@@ -56,8 +56,6 @@ namespace Com.Brimedor.Migrations
 
                     b.HasIndex("AnnotationId");
 
-                    b.HasIndex("AnnotationText");
-
                     NpgsqlIndexBuilderExtensions.HasMethod(b.HasIndex("AnnotationText"), "hash");
 
                     b.HasIndex("ArticleId");

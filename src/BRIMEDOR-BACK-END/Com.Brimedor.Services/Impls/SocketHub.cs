@@ -24,7 +24,7 @@ namespace Com.Brimedor.Services.Impls
         {
             // the user that the connection's token names: a userId in the query proves nothing
             var userId = Context.User?.FindFirst("address")?.Value;
-            var user = _uow.UserRepository.FindByConditionAsync(u => u.UserId.Equals(userId)).GetAwaiter().GetResult();
+            var user = await _uow.UserRepository.FindByConditionAsync(u => u.UserId.Equals(userId));
 
             if (user != null)
             {
@@ -38,7 +38,7 @@ namespace Com.Brimedor.Services.Impls
         public override async Task OnDisconnectedAsync(Exception exception)
         {
             var socket = _userDataService.Sockets.FirstOrDefault(u => u.Key.Equals(Context.ConnectionId));
-            var user = _uow.UserRepository.FindByConditionAsync(u => u.UserId.Equals(socket.Value)).GetAwaiter().GetResult();
+            var user = await _uow.UserRepository.FindByConditionAsync(u => u.UserId.Equals(socket.Value));
 
             if (user != null)
             {
