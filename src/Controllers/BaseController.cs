@@ -1,3 +1,4 @@
+using System.Security.Claims;
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Models;
 using Microsoft.AspNetCore.Mvc;
@@ -20,7 +21,7 @@ public class BaseController : ControllerBase
         get
         {
             return User.Claims
-                .Where(c => c.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role")
+                .Where(c => c.Type == ClaimTypes.Role)
                 .Select(c => c.Value)
                 .SingleOrDefault();
         }
@@ -34,9 +35,9 @@ public class BaseController : ControllerBase
             {
                 UserId = UserId,
                 Role = long.TryParse(User.Claims
-                    .Where(c => c.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role")
+                    .Where(c => c.Type == ClaimTypes.Role)
                     .Select(c => c.Value)
-                    .SingleOrDefault(), out var roleId) ? (Role)(int)roleId : null
+                    .SingleOrDefault(), out var roleId) ? (Role)roleId : null
             };
         }
     }

@@ -33,14 +33,14 @@ namespace Com.Brimedor.Infrastructure
 
                         if (userDto is null)
                         {
-                            context.Response.StatusCode = 403; // Interdiction d'accès
+                            context.Response.StatusCode = StatusCodes.Status403Forbidden; // Interdiction d'accès
                             await context.Response.WriteAsync("USER_NOT_FOUND");
                             return; // Interrompre le traitement de la requête
                         }
                     }
                     catch (System.Exception ex)
                     {
-                        context.Response.StatusCode = 403; // Interdiction d'accès
+                        context.Response.StatusCode = StatusCodes.Status403Forbidden; // Interdiction d'accès
                         await context.Response.WriteAsync(ex.Message);
                         return; // Interrompre le traitement de la requête
                     }

@@ -1,3 +1,4 @@
+using System.Security.Claims;
 using Com.Brimedor.Domains.Enums;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -29,7 +30,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
                     return;
                 }
 
-                if (user == null || !user.Claims.Any() || (_roles.Any() && !_roles.Contains((Role)long.Parse(user.Claims.Where(c=>c.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role").Select(c=>c.Value).SingleOrDefault()))))
+                if (user == null || !user.Claims.Any() || (_roles.Any() && !_roles.Contains((Role)long.Parse(user.Claims.Where(c=>c.Type == ClaimTypes.Role).Select(c=>c.Value).SingleOrDefault()))))
                 {
                     context.Result = new JsonResult(new { message = "UNAUTHORIZED" }) { StatusCode = StatusCodes.Status401Unauthorized };
                 }
