@@ -86,7 +86,7 @@ public class ArticlesController : BaseController
     {
         try
         {
-            var outcome = await _articleService.UploadBypart(UserIdentity, id, request);
+            var outcome = await _articleService.UploadByPart(UserIdentity, id, request);
             return Ok(outcome);
         }
         catch (Exception e)

@@ -15,11 +15,11 @@ namespace Com.Brimedor.Controllers
         private readonly INotificationService _notificationService;
 
         public NotificationsController(
-            ILogger<NotificationsController> logger, INotificationService Notificationservice
+            ILogger<NotificationsController> logger, INotificationService notificationService
         )
         {
             _logger = logger;
-            _notificationService = Notificationservice;
+            _notificationService = notificationService;
         }
 
         [ProducesResponseType(typeof(PaginationResult<NotificationDto>), StatusCodes.Status200OK)]
@@ -50,10 +50,9 @@ namespace Com.Brimedor.Controllers
             try
             {
                 await _notificationService.ToggleRead(UserIdentity, id);
-                var updated = true;
                 return Ok(new
                 {
-                    status = updated,
+                    status = true,
                 });
             }  
             catch (System.Exception e)

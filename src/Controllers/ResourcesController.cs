@@ -15,10 +15,10 @@ namespace Com.Brimedor.Controllers
 
         private readonly ICommonService _resourceService;
 
-        public ResourcesController(ILogger<ResourcesController> logger, ICommonService Resourceservice)
+        public ResourcesController(ILogger<ResourcesController> logger, ICommonService resourceService)
         {
             _logger = logger;
-            _resourceService = Resourceservice;
+            _resourceService = resourceService;
         }
 
         [ProducesResponseType(typeof(List<string>), StatusCodes.Status200OK)]

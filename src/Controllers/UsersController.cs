@@ -31,7 +31,7 @@ namespace Com.Brimedor.Controllers
 
         [ProducesResponseType(typeof(UserConnected), StatusCodes.Status200OK)]
         [HttpPost("oauth/sign-in")]
-        public async Task<IActionResult> SignIn([FromBody] Domains.Models.Request.EncryptedData request)
+        public async Task<IActionResult> SignIn([FromBody] EncryptedData request)
         {
             try
             {
@@ -162,7 +162,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(Models.Response.PaginationResult<UserDto>), StatusCodes.Status200OK)]
         [HttpGet]
         public async Task<IActionResult> GetAll(
-            [FromQuery] Domains.Models.Request.ListUserRequest request
+            [FromQuery] ListUserRequest request
         )
         {
             try
@@ -255,11 +255,11 @@ namespace Com.Brimedor.Controllers
         }
         
         [HttpPost("check-otp")]
-        public async Task<IActionResult> CheckOpt([FromBody] MpcOtpChecking request)
+        public async Task<IActionResult> CheckOtp([FromBody] MpcOtpChecking request)
         {
             try
             {
-                var response = await _userService.CheckOpt(request);
+                var response = await _userService.CheckOtp(request);
                 return Ok(response);
             }
             catch (Exception e)
@@ -353,7 +353,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(int), StatusCodes.Status200OK)]
         [HttpGet("count")]
         public async Task<IActionResult> CountUsers(
-            [FromQuery] Domains.Models.Request.CountRequest request
+            [FromQuery] CountRequest request
         )
         {
             try

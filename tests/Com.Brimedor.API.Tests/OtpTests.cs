@@ -16,7 +16,7 @@ public class OtpTests(ApiFactory factory)
         (await client.PostAsJsonAsync("/Users/otp-login", new { seed = 7, user_id = "otp1@example.org" })).EnsureSuccessStatusCode();
         var otp = Regex.Match(factory.Db(db => db.ScheduledMails.Single(m => m.EmailReceivers == "otp1@example.org").Content), "\\d{6}").Value;
 
-        var good = await (await client.PostAsJsonAsync("/Users/check-otp", new { seed = 7, user_id = "otp1@example.org", otp })).Content.ReadFromJsonAsync<McpOtpCheckingResponse>();
+        var good = await (await client.PostAsJsonAsync("/Users/check-otp", new { seed = 7, user_id = "otp1@example.org", otp })).Content.ReadFromJsonAsync<MpcOtpCheckingResponse>();
         var wrong = await client.PostAsJsonAsync("/Users/check-otp", new { seed = 7, user_id = "otp1@example.org", otp = "x" });
 
         Assert.Equal(64, good.HashedUserId.Length);

@@ -126,7 +126,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
         /// <param name="outputPath"> dossier complet</param>
         /// <param name="filename"></param>
         /// <returns></returns>
-        public static async Task ConvertUrlFileTByteAsync(this string url, string outputPath, string filename)
+        public static async Task ConvertUrlFileToByteAsync(this string url, string outputPath, string filename)
         {
             try
             {

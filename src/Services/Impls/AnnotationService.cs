@@ -122,8 +122,8 @@ public class AnnotationService : IAnnotationService
             return AnnotationAssembler.ToAnnotationDto(rowset, user.UserId);
 
         var ids = rowset.Rows.Select(x => x.AnnotationId);
-        var buildHighlights = await _uow.AnnotationRepository.GetHighlightedId(ids);
-        return AnnotationAssembler.ToAnnotationDto(rowset, user.UserId, buildHighlights);
+        var highlightedIds = await _uow.AnnotationRepository.GetHighlightedId(ids);
+        return AnnotationAssembler.ToAnnotationDto(rowset, user.UserId, highlightedIds);
     }
 
     public async Task<AnnotationDto> GetBySlug(UserIdentity user, long articleId, string slug)

@@ -275,7 +275,7 @@ public class ArticleService : IArticleService
             throw;
         }
     }
-    public async Task<bool> UploadBypart(UserIdentity user, long id, UploadArticleFilesByPartRequest request)
+    public async Task<bool> UploadByPart(UserIdentity user, long id, UploadArticleFilesByPartRequest request)
     {
         try
         {

@@ -11,12 +11,12 @@ namespace Com.Brimedor.Services.Impls
     [AutoWrapIgnore]
     public class SocketHub : Hub<ISocketHub>
     {
-        private readonly SocketService _userDataService;
+        private readonly SocketService _socketService;
         private readonly UnitOfWork _uow;
 
-        public SocketHub(SocketService userDataService, UnitOfWork uow)
+        public SocketHub(SocketService socketService, UnitOfWork uow)
         {
-            _userDataService = userDataService;
+            _socketService = socketService;
             _uow = uow;
         }
 
@@ -31,13 +31,13 @@ namespace Com.Brimedor.Services.Impls
                 await Groups.AddToGroupAsync(Context.ConnectionId, user.Role.ToString());
             }
 
-            _userDataService.Sockets.Add(Context.ConnectionId, userId);
+            _socketService.Sockets.Add(Context.ConnectionId, userId);
             await base.OnConnectedAsync();
         }
 
         public override async Task OnDisconnectedAsync(Exception exception)
         {
-            var socket = _userDataService.Sockets.FirstOrDefault(u => u.Key.Equals(Context.ConnectionId));
+            var socket = _socketService.Sockets.FirstOrDefault(u => u.Key.Equals(Context.ConnectionId));
             var user = await _uow.UserRepository.FindByConditionAsync(u => u.UserId.Equals(socket.Value));
 
             if (user != null)
@@ -45,7 +45,7 @@ namespace Com.Brimedor.Services.Impls
                 await Groups.RemoveFromGroupAsync(Context.ConnectionId, user.Role.ToString());
             }
 
-            _userDataService.Sockets.Remove(Context.ConnectionId);
+            _socketService.Sockets.Remove(Context.ConnectionId);
             await base.OnDisconnectedAsync(exception);
         }
     }

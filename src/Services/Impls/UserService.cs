@@ -161,7 +161,7 @@ namespace Com.Brimedor.Services.Impls
                 if (request.ProfileImage != null)
                 {
                     var filename = Guid.NewGuid().ToString() + ".png";
-                    await FileManager.ConvertUrlFileTByteAsync(request.ProfileImage, _env.WebRootPath, filename);
+                    await FileManager.ConvertUrlFileToByteAsync(request.ProfileImage, _env.WebRootPath, filename);
                     user.Avatar = filename;
                 }
 
@@ -380,14 +380,14 @@ namespace Com.Brimedor.Services.Impls
 
                 var timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
-                var otp = await GetOptAsync(new MpcOtpRequest { Seed = timestamp, User_id = request.Email}, true);
+                var otp = await GetOtpAsync(new MpcOtpRequest { Seed = timestamp, User_id = request.Email}, true);
 
                 if (otp == null)
                 {
                     throw new Exception("GET_OTP_FAILED");
                 }
 
-                var veriff = await CheckOpt(new MpcOtpChecking
+                var veriff = await CheckOtp(new MpcOtpChecking
                 {
                     Seed = timestamp,
                     Otp = otp,
@@ -508,7 +508,7 @@ namespace Com.Brimedor.Services.Impls
         {
             try
             {
-                var otp = await GetOptAsync(request);
+                var otp = await GetOtpAsync(request);
                 if (otp == null)
                 {
                     return false;
@@ -536,7 +536,7 @@ namespace Com.Brimedor.Services.Impls
             return await _uow.UserRepository.CountAsync(u => u.Role.Equals((Role)Enum.Parse(typeof(Role), request.Role)));
         }
 
-        public async Task<McpOtpCheckingResponse> CheckOpt(MpcOtpChecking request)
+        public async Task<MpcOtpCheckingResponse> CheckOtp(MpcOtpChecking request)
         {
             using var httpClient = new HttpClient();
 
@@ -556,7 +556,7 @@ namespace Com.Brimedor.Services.Impls
 
                 var responseString = await response.Content.ReadAsStringAsync();
 
-                var objRes = JsonConvert.DeserializeObject<McpOtpCheckingResponse>(responseString);
+                var objRes = JsonConvert.DeserializeObject<MpcOtpCheckingResponse>(responseString);
 
                 return objRes;
             }
@@ -616,7 +616,7 @@ namespace Com.Brimedor.Services.Impls
             return res;
         }
 
-        private async Task<string> GetOptAsync(MpcOtpRequest request, bool allowExistingEmail = false)
+        private async Task<string> GetOtpAsync(MpcOtpRequest request, bool allowExistingEmail = false)
         {
             using var httpClient = new HttpClient();
 
@@ -646,7 +646,7 @@ namespace Com.Brimedor.Services.Impls
 
                 var responseString = await response.Content.ReadAsStringAsync();
 
-                var objRes = JsonConvert.DeserializeObject<McpOtpResponse>(responseString);
+                var objRes = JsonConvert.DeserializeObject<MpcOtpResponse>(responseString);
 
                 return objRes?.Otp;
             }

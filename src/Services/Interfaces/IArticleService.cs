@@ -31,7 +31,7 @@ namespace Com.Brimedor.Services.Interfaces
         Task<bool> DeleteSignal(UserIdentity userIdentity, long idSignal);
         Task<bool> Upload(UserIdentity user, long id, UploadFilesRequest request);
         Task CreateVotingReminderNotification();
-        Task<bool> UploadBypart(UserIdentity user, long id, UploadArticleFilesByPartRequest request);
+        Task<bool> UploadByPart(UserIdentity user, long id, UploadArticleFilesByPartRequest request);
         Task<bool> ConcatFile(UserIdentity user, long id, ConcatFileRequest request);
     }
 

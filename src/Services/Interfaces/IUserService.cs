@@ -21,7 +21,7 @@ namespace Com.Brimedor.Services.Interfaces
         Task<UserConnected> SetPassword(SetPasswordRequest request);
         Task<bool> GetOtpByMailAsync(MpcOtpRequest request);
 
-        Task<McpOtpCheckingResponse> CheckOpt(MpcOtpChecking request);
+        Task<MpcOtpCheckingResponse> CheckOtp(MpcOtpChecking request);
         Task<bool> UpdateUserStep(string id, int step);
         Task<bool> ToggleVoting(string id);
 

@@ -14,14 +14,14 @@ namespace Com.Brimedor.Domains.Models.Request
         public string? User_id { get; set; }
     }
 
-    public class McpOtpResponse
+    public class MpcOtpResponse
     {
         [JsonProperty("otp")]
         [JsonPropertyName("otp")]
         public string? Otp { get; set; }
     }
 
-    public class McpOtpCheckingResponse
+    public class MpcOtpCheckingResponse
     {
         [JsonProperty("hashed_user_id")]
         [JsonPropertyName("hashed_user_id")]
